@@ -45,3 +45,69 @@ public class CarData
 		_Props = new List<DecorateData>();
 	}
 }
+
+/// <summary>
+/// Writes and reads the fields of CarData in declaration order.
+/// </summary>
+public class ES2UserType_CarData : ES2Type
+{
+	public ES2UserType_CarData() : base(typeof(CarData))
+	{
+	}
+
+	public override void Write(object obj, ES2Writer writer)
+	{
+		CarData data = (CarData)obj;
+		writer.Write(data._ID);
+		writer.Write(data._BodyName);
+		writer.Write(data._LeftWheelID);
+		writer.Write(data._RightWheelID);
+		writer.Write(data._Rockets);
+		writer.Write(data._Smokes);
+		writer.Write(data._Props);
+		writer.Write(data._TopLightID);
+	}
+
+	public override object Read(ES2Reader reader)
+	{
+		CarData data = new CarData();
+		data._ID = reader.Read<int>();
+		data._BodyName = reader.Read<string>();
+		data._LeftWheelID = reader.Read<int>();
+		data._RightWheelID = reader.Read<int>();
+		data._Rockets = reader.ReadList<DecorateData>();
+		data._Smokes = reader.ReadList<DecorateData>();
+		data._Props = reader.ReadList<DecorateData>();
+		data._TopLightID = reader.Read<int>();
+		return data;
+	}
+}
+
+/// <summary>
+/// Writes and reads the fields of DecorateData in declaration order.
+/// </summary>
+public class ES2UserType_DecorateData : ES2Type
+{
+	public ES2UserType_DecorateData() : base(typeof(DecorateData))
+	{
+	}
+
+	public override void Write(object obj, ES2Writer writer)
+	{
+		DecorateData data = (DecorateData)obj;
+		writer.Write(data._ID);
+		writer.Write(data._Pos);
+		writer.Write(data._Rot);
+		writer.Write(data._Ord);
+	}
+
+	public override object Read(ES2Reader reader)
+	{
+		DecorateData data = new DecorateData();
+		data._ID = reader.Read<int>();
+		data._Pos = reader.Read<Vector3>();
+		data._Rot = reader.Read<Quaternion>();
+		data._Ord = reader.Read<int>();
+		return data;
+	}
+}
