@@ -37,9 +37,8 @@ public class AccObject : MonoBehaviour
                     {
                         if( m_MgrScene._Car.rigidbody2D.velocity.x < 0 )
                         {
-                            // AccForce gets a positive _Force both ways, so any change of
-                            // direction happens inside AccForce.
-                            m_MgrScene._Car.AccForce( _Force );
+                            // A negative ratio turns AccForce's push to the left.
+                            m_MgrScene._Car.AccForce( -_Force );
                         }
                     }
                 }

@@ -196,7 +196,7 @@ public class CarModel : MonoBehaviour {
 		//灯光
 		if(App.MgrData._Car._TopLightID >= 0){
 			if(_TopLight){
-				Destroy(_TopLight);
+				Destroy(_TopLight.gameObject);
 			}
 	
 			GameObject light = Instantiate(m_MgrScene._TopLightsPrefabs[App.MgrData._Car._TopLightID]) as GameObject;

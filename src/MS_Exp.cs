@@ -42,7 +42,7 @@ public class MS_Exp : MgrScene
             a.gameObject.AddComponent<AutoAnimatorEnable>();
         }
 
-        m_BGAudio = App.MgrAudio.RandomPlay(new string[] { "kids_good_time_1loop.mp3", "kids_good_time_2loop", "kids_good_time_3loop.mp3", "kids_good_time_4loop.mp3" }, true);
+        m_BGAudio = App.MgrAudio.RandomPlay(new string[] { "kids_good_time_1loop", "kids_good_time_2loop", "kids_good_time_3loop", "kids_good_time_4loop" }, true);
         m_BGAudio.loop = true;
         // The music plays at a fifth of full volume.
         m_BGAudio.volume = 0.2f;

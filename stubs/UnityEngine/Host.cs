@@ -174,12 +174,20 @@ namespace UnityEngine
             s_Touches[i] = s_Touches[i].With(TouchPhase.Ended);
         }
 
-        /// <summary>NGUI's press on an object: OnPress(true/false) with UICamera.currentObject set.</summary>
-        public static void Press(GameObject go, bool down) => SendUI(go, "OnPress", down);
+        /// <summary>NGUI's press on an object: OnPress(true/false) with UICamera.currentObject set. NGUI
+        /// finds what a touch hits by its collider: an object whose 2D colliders are all off gets no
+        /// press down or click (a release still reaches the object pressed).</summary>
+        public static void Press(GameObject go, bool down) { if (!down || Hittable(go)) SendUI(go, "OnPress", down); }
+        static bool Hittable(GameObject go)
+        {
+            Collider2D[] colliders = go.GetComponents<Collider2D>();
+            return colliders.Length == 0 || colliders.Any(c => c.enabled);
+        }
         public static void Drag(GameObject go, Vector2 screenDelta) => SendUI(go, "OnDrag", screenDelta);
         public static void DragOver(GameObject go, GameObject dragged = null) => SendUI(go, "OnDragOver", dragged);
         public static void Click(GameObject go)
         {
+            if (!Hittable(go)) return;
             Press(go, true);
             Press(go, false);
             SendUI(go, "OnClick", null);
@@ -516,7 +524,7 @@ namespace UnityEngine
     }
 
     /// <summary>Returns what the host registered in Host.Assets; a missing sound or texture is a
-    /// blank placeholder, anything else missing is null.</summary>
+    /// blank placeholder, anything else missing (or a path with a file extension) is null.</summary>
     public static partial class Resources
     {
         public static Object Load(string path) => Host.Assets.TryGetValue(path, out Object o) ? o : null;
@@ -524,6 +532,8 @@ namespace UnityEngine
         {
             if (Load(path) is T found) return found;
             string name = path.Substring(path.LastIndexOf('/') + 1);
+            // The engine's paths leave out the file extension: one written with it finds nothing.
+            if (Path.HasExtension(name)) return null;
             if (typeof(T) == typeof(AudioClip)) return (T)(Object)new AudioClip { name = name };
             if (typeof(T) == typeof(Texture2D)) return (T)(Object)new Texture2D(4, 4) { name = name };
             return null;
