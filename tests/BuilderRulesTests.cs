@@ -22,17 +22,6 @@ public class BuilderRulesTests : BuilderTest
     Color32 At(int x, int y) => Paint.GetPixel(x, y);
     int Count(Color32 c) => Paint.GetPixels32().Count(p => p.Equals(c));
 
-    Decorate Take(int pose, Vector3 to, bool overBody, bool rangeOverBody)
-    {
-        var d = Offered(pose);
-        Host.Press(d.gameObject, true);
-        DragTo(d.gameObject, to);
-        if (overBody) Host.Trigger(d._RecPos, Car._Body);
-        if (rangeOverBody) Host.Trigger(d._RecRange, Car._Body);
-        Host.Press(d.gameObject, false);
-        return d;
-    }
-
     [Fact]
     public void Start_Car2LosesTheTopLightPose_ANewCarPaintsACopyOfTheTemplate()
     {

@@ -59,6 +59,17 @@ public abstract class BuilderTest : GameTest
 
     protected Decorate Offered(int pose) => DecoPoses[pose].GetComponentInChildren<Decorate>();
 
+    protected Decorate Take(int pose, Vector3 to, bool overBody, bool rangeOverBody)
+    {
+        var d = Offered(pose);
+        Host.Press(d.gameObject, true);
+        DragTo(d.gameObject, to);
+        if (overBody) Host.Trigger(d._RecPos, Car._Body);
+        if (rangeOverBody) Host.Trigger(d._RecRange, Car._Body);
+        Host.Press(d.gameObject, false);
+        return d;
+    }
+
     static GameObject Deco(string name, Decorate.Type type, int id)
     {
         var g = Go(name);

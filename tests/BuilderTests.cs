@@ -127,17 +127,6 @@ public class BuilderTests : BuilderTest
         Near(new Vector3(40, 2, 0), Sticker.transform.localPosition);
     }
 
-    Decorate Take(int pose, Vector3 to, bool overBody, bool rangeOverBody)
-    {
-        var d = Offered(pose);
-        Host.Press(d.gameObject, true);
-        DragTo(d.gameObject, to);
-        if (overBody) Host.Trigger(d._RecPos, Car._Body);
-        if (rangeOverBody) Host.Trigger(d._RecRange, Car._Body);
-        Host.Press(d.gameObject, false);
-        return d;
-    }
-
     [Fact]
     public void J15_Decorations_ARocketReleasedOverTheBodyBindsAndTheTrayOffersTheNext()
     {

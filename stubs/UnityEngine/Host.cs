@@ -162,7 +162,6 @@ namespace UnityEngine
         {
             int i = s_Touches.FindIndex(t => t.fingerId == finger);
             Touch touch = s_Touches[i];
-            touch.deltaPosition = position - touch.position;
             touch.position = position;
             if (touch.phase != TouchPhase.Began) touch.phase = TouchPhase.Moved;
             s_Touches[i] = touch;
@@ -464,8 +463,6 @@ namespace UnityEngine
         public static float deltaTime => Host.FrameTime;
         public static float fixedDeltaTime => Host.FrameTime;
         public static float unscaledDeltaTime => Host.FrameTime;
-        public static float realtimeSinceStartup => (float)Host.s_Time;
-        public static float timeScale { get; set; } = 1;
         public static int frameCount => Host.s_Frame;
     }
 
@@ -474,9 +471,9 @@ namespace UnityEngine
     public partial struct Touch
     {
         public int fingerId;
-        public Vector2 position, deltaPosition;
+        public Vector2 position;
         public TouchPhase phase;
-        internal Touch With(TouchPhase p) { Touch t = this; t.phase = p; t.deltaPosition = Vector2.zero; return t; }
+        internal Touch With(TouchPhase p) { Touch t = this; t.phase = p; return t; }
     }
 
     public static partial class Input
@@ -543,8 +540,6 @@ namespace UnityEngine
     public static partial class Debug
     {
         public static void Log(object message) => Host.Logs.Add(message?.ToString());
-        public static void LogWarning(object message) => Host.Logs.Add("Warning: " + message);
-        public static void LogError(object message) => Host.Logs.Add("Error: " + message);
         public static void LogException(Exception e)
         {
             Host.Errors.Add(e);

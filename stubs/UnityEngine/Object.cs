@@ -30,14 +30,6 @@ namespace UnityEngine
         public override string ToString() => name;
 
         public static Object Instantiate(Object original) => Cloner.Clone(original);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object o = Cloner.Clone(original);
-            Transform t = (o as GameObject)?.transform ?? (o as Component)?.transform;
-            t.position = position;
-            t.rotation = rotation;
-            return o;
-        }
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t)
@@ -103,7 +95,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => m_Components.OfType<T>().FirstOrDefault(c => (c as Object));
-        public Component GetComponent(Type type) => m_Components.FirstOrDefault(c => c && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => m_Components.OfType<T>().Where(c => (c as Object)).ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -149,7 +140,6 @@ namespace UnityEngine
         public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
@@ -182,7 +172,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
-        public void StopAllCoroutines() => Host.s_Coroutines.Where(c => c.m_Owner == this).ToList().ForEach(c => c.m_Done = true);
     }
 
     public partial class YieldInstruction { }
@@ -204,7 +193,6 @@ namespace UnityEngine
     public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0;
     }
 
     public partial class Transform : Component, IEnumerable
@@ -245,7 +233,6 @@ namespace UnityEngine
         public Vector3 right => rotation * Vector3.right;
 
         public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
-        public void Translate(Vector3 d) => position += d;
 
         public Transform root => m_Parent == null ? this : m_Parent.root;
         public int childCount => m_Children.Count;
@@ -272,7 +259,6 @@ namespace UnityEngine
                 m_LocalScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
             }
         }
-        public void SetParent(Transform p) => parent = p;
     }
 
     // Instantiate: copies a hierarchy with the fields the engine would serialize, pointing

@@ -57,23 +57,12 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 center;
-        public Rigidbody2D attachedRigidbody
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    if (t.GetComponent<Rigidbody2D>() is Rigidbody2D body && body) return body;
-                }
-                return null;
-            }
-        }
         internal virtual bool Raycast(Vector2 origin, Vector2 dir, out float distance) { distance = 0; return false; }
     }
 
     public partial class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         internal override bool Raycast(Vector2 origin, Vector2 dir, out float distance)
         {
@@ -127,7 +116,6 @@ namespace UnityEngine
         public Collider2D collider { get; }
         public GameObject gameObject { get; }
         public Transform transform => gameObject.transform;
-        public Rigidbody2D rigidbody => collider ? collider.attachedRigidbody : gameObject.GetComponent<Rigidbody2D>();
         internal Collision2D(Collider2D collider, GameObject gameObject) { this.collider = collider; this.gameObject = gameObject; }
     }
 
@@ -183,29 +171,20 @@ namespace UnityEngine
 
     public partial struct JointSuspension2D { public float dampingRatio, frequency, angle; }
     public partial struct JointAngleLimits2D { public float min, max; }
-    public partial struct JointMotor2D { public float motorSpeed, maxMotorTorque; }
 
     public partial class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody;
-        public Vector2 anchor, connectedAnchor;
     }
     public partial class WheelJoint2D : Joint2D
     {
         public JointSuspension2D suspension = new JointSuspension2D { dampingRatio = 0.7f, frequency = 2, angle = 90 };
-        public JointMotor2D motor;
-        public bool useMotor;
     }
     public partial class HingeJoint2D : Joint2D
     {
         public JointAngleLimits2D limits;
-        public JointMotor2D motor;
-        public bool useLimits, useMotor;
     }
-    public partial class SpringJoint2D : Joint2D
-    {
-        public float distance = 1, frequency = 10, dampingRatio;
-    }
+    public partial class SpringJoint2D : Joint2D { }
 
     public partial struct Ray
     {

@@ -18,7 +18,6 @@ namespace UnityEngine
         public Material sharedMaterial;
         [NonSerialized] internal bool m_IsVisible;
         public bool isVisible => m_IsVisible;
-        public Material material { get => sharedMaterial ??= new Material((Shader)null); set => sharedMaterial = value; }
     }
     public partial class SpriteRenderer : Renderer
     {
@@ -27,16 +26,15 @@ namespace UnityEngine
     }
     public partial class MeshRenderer : Renderer { }
     public partial class SkinnedMeshRenderer : Renderer { }
-    public partial class MeshFilter : Component { public Mesh sharedMesh; public Mesh mesh { get => sharedMesh; set => sharedMesh = value; } }
+    public partial class MeshFilter : Component { public Mesh sharedMesh; }
 
     public partial class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];
-        public Vector3[] normals = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
         public Vector4[] tangents = new Vector4[0];
         public int[] triangles = new int[0];
-        public void RecalculateNormals() => normals = vertices.Select(v => new Vector3(0, 0, -1)).ToArray();
+        public void RecalculateNormals() { }
     }
 
     public partial class Shader : Object
@@ -46,12 +44,9 @@ namespace UnityEngine
 
     public partial class Material : Object
     {
-        readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
         public Shader shader;
-        public Color color = Color.white;
         public Material(Shader shader) { this.shader = shader; }
-        public void SetTexture(string propertyName, Texture texture) => m_Textures[propertyName] = texture;
-        public Texture GetTexture(string propertyName) => m_Textures.TryGetValue(propertyName, out Texture t) ? t : null;
+        public void SetTexture(string propertyName, Texture texture) { }
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -213,7 +208,7 @@ namespace UnityEngine
         static readonly List<AudioSource> s_Playing = new List<AudioSource>();
         public AudioClip clip;
         public float volume = 1, pitch = 1, time;
-        public bool loop, playOnAwake = true, mute;
+        public bool loop, playOnAwake = true;
         public bool isPlaying { get; private set; }
 
         public void Play()
