@@ -6,19 +6,6 @@ public class BuilderRulesTests : BuilderTest
 {
     static readonly Color32 White = new Color32(255, 255, 255, 255);
 
-    void Stroke(params (int x, int y)[] pts)
-    {
-        Host.TouchDown(Px(pts[0].x, pts[0].y));
-        Host.Frame();
-        foreach (var p in pts.Skip(1))
-        {
-            Host.TouchMove(Px(p.x, p.y));
-            Host.Frame();
-        }
-        Host.TouchUp();
-        Host.Frame();
-    }
-
     Color32 At(int x, int y) => Paint.GetPixel(x, y);
     int Count(Color32 c) => Paint.GetPixels32().Count(p => p.Equals(c));
 

@@ -57,6 +57,19 @@ public abstract class BuilderTest : GameTest
         }
     }
 
+    protected void Stroke(params (int x, int y)[] pts)
+    {
+        Host.TouchDown(Px(pts[0].x, pts[0].y));
+        Host.Frame();
+        foreach (var p in pts.Skip(1))
+        {
+            Host.TouchMove(Px(p.x, p.y));
+            Host.Frame();
+        }
+        Host.TouchUp();
+        Host.Frame();
+    }
+
     protected Decorate Offered(int pose) => DecoPoses[pose].GetComponentInChildren<Decorate>();
 
     protected Decorate Take(int pose, Vector3 to, bool overBody, bool rangeOverBody)

@@ -31,19 +31,6 @@ public class BuilderTests : BuilderTest
         Assert.Contains(Host.Sounds, s => s.Name == "kids_good_time_34loop");
     }
 
-    void Stroke(params (int x, int y)[] pts)
-    {
-        Host.TouchDown(Px(pts[0].x, pts[0].y));
-        Host.Frame();
-        foreach (var p in pts.Skip(1))
-        {
-            Host.TouchMove(Px(p.x, p.y));
-            Host.Frame();
-        }
-        Host.TouchUp();
-        Host.Frame();
-    }
-
     void AssertClearPixelsUnpainted() =>
         Assert.All(Paint.GetPixels32().Where(c => c.a == 0), c => Assert.Equal(0, c.r + c.g + c.b));
 
