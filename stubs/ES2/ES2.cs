@@ -96,12 +96,10 @@ public static class ES2TypeManager
 {
     public static Dictionary<Type, ES2Type> types = new Dictionary<Type, ES2Type>();
 
-    // Enums share the entry of typeof(Enum).
     internal static ES2Type GetES2Type(Type type)
     {
-        Type lookup = type.IsEnum ? typeof(Enum) : type;
         ES2Type es2Type;
-        if (types == null || !types.TryGetValue(lookup, out es2Type))
+        if (types == null || !types.TryGetValue(type, out es2Type))
             throw new InvalidOperationException("ES2: no ES2Type is registered for " + type.FullName
                 + " (ES2TypeManager.types is built by ES2Init.Init).");
         return es2Type;
@@ -153,7 +151,7 @@ public sealed class ES2Reader
 
     public T Read<T>()
     {
-        return Convert<T>(ES2TypeManager.GetES2Type(typeof(T)).Read(this));
+        return (T)ES2TypeManager.GetES2Type(typeof(T)).Read(this);
     }
 
     public List<T> ReadList<T>()
@@ -164,15 +162,7 @@ public sealed class ES2Reader
         ES2Type es2Type = ES2TypeManager.GetES2Type(typeof(T));
         List<T> list = new List<T>(count);
         for (int i = 0; i < count; i++)
-            list.Add(Convert<T>(es2Type.Read(this)));
+            list.Add((T)es2Type.Read(this));
         return list;
-    }
-
-    // ES2_Enum reads the number; the enum type comes from T.
-    static T Convert<T>(object value)
-    {
-        if (typeof(T).IsEnum)
-            return (T)Enum.ToObject(typeof(T), value);
-        return (T)value;
     }
 }

@@ -3,13 +3,6 @@
 using System;
 using UnityEngine;
 
-public sealed class ES2_bool : ES2Type
-{
-    public ES2_bool() : base(typeof(bool)) { }
-    public override void Write(object data, ES2Writer w) { w.writer.Write((bool)data); }
-    public override object Read(ES2Reader r) { return r.reader.ReadBoolean(); }
-}
-
 public sealed class ES2_int : ES2Type
 {
     public ES2_int() : base(typeof(int)) { }
@@ -40,14 +33,6 @@ public sealed class ES2_string : ES2Type
     {
         return r.reader.ReadBoolean() ? r.reader.ReadString() : null;
     }
-}
-
-// Any enum, as its number; ES2Reader.Read<T> turns it back into T.
-public sealed class ES2_Enum : ES2Type
-{
-    public ES2_Enum() : base(typeof(Enum)) { }
-    public override void Write(object data, ES2Writer w) { w.writer.Write(Convert.ToInt64(data)); }
-    public override object Read(ES2Reader r) { return r.reader.ReadInt64(); }
 }
 
 public sealed class ES2_Vector2 : ES2Type
@@ -123,25 +108,6 @@ public sealed class ES2_Rect : ES2Type
     }
 }
 
-public sealed class ES2_Color : ES2Type
-{
-    public ES2_Color() : base(typeof(Color)) { }
-
-    public override void Write(object data, ES2Writer w)
-    {
-        Color c = (Color)data;
-        w.writer.Write(c.r);
-        w.writer.Write(c.g);
-        w.writer.Write(c.b);
-        w.writer.Write(c.a);
-    }
-
-    public override object Read(ES2Reader r)
-    {
-        return new Color(r.reader.ReadSingle(), r.reader.ReadSingle(), r.reader.ReadSingle(), r.reader.ReadSingle());
-    }
-}
-
 // PNG bytes after their length.
 public sealed class ES2_Texture2D : ES2Type
 {
@@ -180,6 +146,9 @@ public abstract class ES2_Unsupported : ES2Type
     }
 }
 
+public sealed class ES2_bool : ES2_Unsupported { public ES2_bool() : base(typeof(bool)) { } }
+public sealed class ES2_Color : ES2_Unsupported { public ES2_Color() : base(typeof(Color)) { } }
+public sealed class ES2_Enum : ES2_Unsupported { public ES2_Enum() : base(typeof(Enum)) { } }
 public sealed class ES2_Vector4 : ES2_Unsupported { public ES2_Vector4() : base(typeof(Vector4)) { } }
 public sealed class ES2_Mesh : ES2_Unsupported { public ES2_Mesh() : base(typeof(Mesh)) { } }
 public sealed class ES2_Color32 : ES2_Unsupported { public ES2_Color32() : base(typeof(Color32)) { } }
