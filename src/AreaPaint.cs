@@ -85,7 +85,9 @@ public class AreaPaint : MonoBehaviour
 	
 	private void Update()
 	{		
-		TouchPaint();
+		// A mouse held with no touches (a desktop or the editor) paints through MousePaint.
+		if(Input.touchCount == 0 && Input.GetMouseButton(0)) MousePaint();
+		else TouchPaint();
 		
 		UpdateTexture();
 	}

@@ -81,10 +81,8 @@ public class Car : MonoBehaviour
             switch (value)
             {
                 case ControlState.LostControl:
-                    // Inertia is forced here before the new control state blocks further drive
-                    // changes; this assignment still passes because m_ControlState was updated
-                    // just above only for non-player states, so it is rejected. Inertia therefore
-                    // applies only if already set.
+                    // m_ControlState is already LostControl here, so the drive setter refuses this
+                    // request: the car keeps the Brake that every caller sets just before.
                     _DriveState = DriveState.Inertia;
                     break;
                 case ControlState.PlayerControl:
@@ -99,7 +97,7 @@ public class Car : MonoBehaviour
 
     void FadeSpeed(float from, float to, float time, iTween.EaseType type = iTween.EaseType.linear)
     {
-        iTween.ValueTo(gameObject, iTween.Hash("from", from, "to", to, "onupdate", "ChangeSpeed", "easytype", type, "time", time));
+        iTween.ValueTo(gameObject, iTween.Hash("from", from, "to", to, "onupdate", "ChangeSpeed", "easetype", type, "time", time));
     }
 
     void ChangeSpeed(float value)
@@ -174,8 +172,8 @@ public class Car : MonoBehaviour
         get { return m_DriveState; }
         set
         {
-            // Drive requests are dropped unless the player has control, so LostControl keeps the
-            // Inertia set by _ControlState and SystemControl keeps whatever state it had.
+            // Drive requests are dropped unless the player has control, so LostControl and
+            // SystemControl keep whatever state the car had.
             if (_ControlState != ControlState.PlayerControl)
             {
                 return;

@@ -144,8 +144,8 @@ public class Grid : MonoBehaviour
 	public void SortPoses()
 	{
 		// The current page no longer exists, so the grid scrolls back one page instead of tweening
-		// items.
-		if (_CurrentPage == _PageCount)
+		// items. Page 0 stays, even with no items left.
+		if (_CurrentPage == _PageCount && _CurrentPage > 0)
 		{
 			_CurrentPage--;
 			TweenPosition.Begin(gameObject, 0.3f, new Vector3(-_CurrentPage * m_PageLength, 0, 0));

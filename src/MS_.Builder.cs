@@ -53,6 +53,7 @@ public class MS_Builder : MgrScene
                     break;
                 case BuilderMode.Paster:
                     TweenAlpha.Begin(_RightModeButton, 0.5f, 1f);
+                    _RightModeButton.collider2D.enabled = true;
 
                     // On the Paster station the next-level button shrinks to half size and rises
                     // to y = 6.6. Its scale tween starts 0.5 s later, once the move is done.
@@ -64,6 +65,7 @@ public class MS_Builder : MgrScene
                     break;
                 case BuilderMode.Decorate:
                     TweenAlpha.Begin(_RightModeButton, 0.5f, 0f);
+                    _RightModeButton.collider2D.enabled = false;
 
                     TweenPosition.Begin(_NextLevel, 0.5f, (Vector2)new Vector2(-1.5f, 0f));
                     TweenScale.Begin(_NextLevel, 0.5f, Vector3.one).delay = 0.5f;

@@ -15,6 +15,22 @@ public class Paopao : MonoBehaviour
     void Awake()
     {
         m_StartPos = transform.position;
+
+        // The handler is added once here, so a bubble enabled again still catches the car once a
+        // contact.
+        Collider2DEvent.Get( gameObject ).Event_TriggerEnter2D += ( GameObject go, Collider2D other ) =>
+            {
+                if ( other.gameObject == m_MgrScene._Car._BodyCollider )
+                {
+                    // The car is caught only while the bubble still sits at its start x, that is,
+                    // before its animation has moved it.
+                    if ( transform.position.x == m_StartPos.x )
+                    {
+                        App.MgrAudio.Play( "bubble_click2" );
+                        m_MgrScene._Car.Follow( gameObject );
+                    }
+                }
+            };
     }
 
     void OnEnable()
@@ -29,22 +45,6 @@ public class Paopao : MonoBehaviour
         {
             m_Animator.enabled = true;
         } );
-
-        // Every OnEnable adds one more handler, so a bubble enabled again runs its enter logic
-        // more than once.
-        Collider2DEvent.Get( gameObject ).Event_TriggerEnter2D += ( GameObject go, Collider2D other ) =>
-            {
-                if ( other.gameObject == m_MgrScene._Car._BodyCollider )
-                {
-                    // The car is caught only while the bubble still sits at its start x, that is,
-                    // before its animation has moved it.
-                    if ( transform.position.x == m_StartPos.x )
-                    {
-                        App.MgrAudio.Play( "bubble_click2" );
-                        m_MgrScene._Car.Follow( gameObject );
-                    }
-                }
-            };
     }
 
     void End()

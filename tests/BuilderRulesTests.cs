@@ -103,6 +103,7 @@ public class BuilderRulesTests : BuilderTest
         Assert.Equal(0, RightB.GetComponent<SpriteRenderer>().color.a);
         Assert.Equal(1, Next.transform.localScale.x, 3);
 
+        Host.Click(RightB);
         Host.Click(LeftB); Host.Step(0.8f);
         Host.Click(LeftB); Host.Step(0.8f);
         Assert.Equal(BuilderMode.Wheel, S._BuilderMode);

@@ -46,6 +46,10 @@ public class BuilderTests : BuilderTest
         AssertClearPixelsUnpainted();
         Assert.Equal(315, Brushes[0].transform.eulerAngles.z, 1);
         Assert.Equal(0, Brushes[1].transform.eulerAngles.z, 1);
+
+        Host.Mouse = true;
+        Stroke((50, 60), (150, 60));
+        Assert.Equal(Blue, (Color32)Paint.GetPixel(100, 60));
     }
 
     [Fact]

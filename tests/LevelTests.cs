@@ -459,9 +459,13 @@ public class LevelTests : GameTest
         Assert.True(car.parent == null && m_Car._ControlState == CS.PlayerControl);
         Assert.True(Physics2D.GetIgnoreCollision(ship.collider2D, ship._Ignores[0].collider2D));
 
+        pp.gameObject.SetActive(false);
+        pp.gameObject.SetActive(true);
+        Host.Step(0.6f);
         Assert.True(bubble.enabled);
         Host.Trigger(pp.gameObject, m_Go);
-        Assert.True(car.parent == pp.transform && m_Car._ControlState == CS.SystemControl && Played("bubble_click2"));
+        Assert.True(car.parent == pp.transform && m_Car._ControlState == CS.SystemControl);
+        Assert.Single(Host.Sounds, s => s.Name == "bubble_click2");
         Assert.Same(m_Body, pp.GetComponent<SpringJoint2D>().connectedBody);
         Finger(1500);
         Assert.Equal(DS.Brake, m_Car._DriveState);

@@ -217,6 +217,11 @@ public class MenusTests : MenusTest
         Host.Step(0.4f);
         Assert.Equal(2, ms._Grid.transform.childCount);
         Assert.Equal(2, App.MgrData._CarDatas.Count);
+
+        foreach (PhotoCar car in cars.Skip(1)) { Host.Click(car._Delete); Host.Click(car._Delete); }
+        Host.Step(0.4f);
+        Assert.Equal(0, ms._Grid._CurrentPage);
+        Assert.Equal(0, ms._Grid.transform.localPosition.x);
     }
 
     static void LoadSelectCar(out CarButton free, out CarButton locked)

@@ -23,6 +23,9 @@ namespace UnityEngine
         public static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
         public static string[] Layers;
         public static SystemLanguage Language;
+        /// <summary>A desktop or the editor: the pointer is a mouse, so touches drive only the mouse
+        /// and Input.touchCount stays 0.</summary>
+        public static bool Mouse;
         public static event Action Resetting;
 
         internal static readonly List<GameObject> s_Objects = new List<GameObject>();
@@ -59,6 +62,7 @@ namespace UnityEngine
             Application.loadedLevelName = "";
             PlayerPrefs.s_Values = null;
             Language = SystemLanguage.English;
+            Mouse = false;
             Screen.width = 2048;
             Screen.height = 1536;
             Layers = new string[32];
@@ -478,7 +482,7 @@ namespace UnityEngine
 
     public static partial class Input
     {
-        public static int touchCount => Host.s_Touches.Count;
+        public static int touchCount => Host.Mouse ? 0 : Host.s_Touches.Count;
         public static Touch GetTouch(int index) => Host.s_Touches[index];
         public static Vector3 mousePosition => Host.s_Touches.Count > 0 ? (Vector3)Host.s_Touches[0].position : Vector3.zero;
         public static bool GetMouseButton(int button) => Host.s_Touches.Count > 0;
