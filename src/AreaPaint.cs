@@ -225,7 +225,7 @@ public class AreaPaint : MonoBehaviour
 		// Normal Paint
 		if(m_Touch.phase == TouchPhase.Moved)
 		{
-			if(!Physics.Raycast( Camera.main.ScreenPointToRay((Vector3)m_Touch.position), out m_Hit, Mathf.Infinity, _LayerMask)) {
+			if(!Physics.Raycast( Camera.main.ScreenPointToRay(m_Touch.position), out m_Hit, Mathf.Infinity, _LayerMask)) {
 				m_HitOutside = true;
 				return;
 			}			
@@ -272,7 +272,7 @@ public class AreaPaint : MonoBehaviour
 		// Touch Began
 		if(m_Touch.phase == TouchPhase.Began)
 		{			
-			if(!Physics.Raycast( Camera.main.ScreenPointToRay((Vector3)m_Touch.position), out m_Hit, Mathf.Infinity, _LayerMask)) {
+			if(!Physics.Raycast( Camera.main.ScreenPointToRay(m_Touch.position), out m_Hit, Mathf.Infinity, _LayerMask)) {
 				return;
 			}
 			m_UVPos = m_Hit.textureCoord;
@@ -605,7 +605,7 @@ public class AreaPaint : MonoBehaviour
 		{
 			for(int x = 0; x < m_PaintTexWidth; x++)
 			{
-				col = (Color32)_PaintTex.GetPixel(x, y);
+				col = _PaintTex.GetPixel(x, y);
 				
 				m_PaintPixels[pixelOffset  ] = col.r;
                 m_PaintPixels[pixelOffset+1] = col.g;

@@ -57,7 +57,7 @@ public class MS_Builder : MgrScene
 
                     // On the Paster station the next-level button shrinks to half size and rises
                     // to y = 6.6. Its scale tween starts 0.5 s later, once the move is done.
-                    TweenPosition.Begin(_NextLevel, 0.5f, (Vector2)new Vector2(-1.5f, 6.6f));
+                    TweenPosition.Begin(_NextLevel, 0.5f, new Vector2(-1.5f, 6.6f));
                     TweenScale.Begin(_NextLevel, 0.5f, Vector3.one * 0.5f).delay = 0.5f;
 
                     Vector3 pos2 = _Carry.transform.position - _ModeCenters[2].position + new Vector3(0, -5.8f, 0);
@@ -67,7 +67,7 @@ public class MS_Builder : MgrScene
                     TweenAlpha.Begin(_RightModeButton, 0.5f, 0f);
                     _RightModeButton.collider2D.enabled = false;
 
-                    TweenPosition.Begin(_NextLevel, 0.5f, (Vector2)new Vector2(-1.5f, 0f));
+                    TweenPosition.Begin(_NextLevel, 0.5f, new Vector2(-1.5f, 0f));
                     TweenScale.Begin(_NextLevel, 0.5f, Vector3.one).delay = 0.5f;
 
                     Vector3 pos3 = _Carry.transform.position - _ModeCenters[3].position + new Vector3(0, -5.8f, 0);

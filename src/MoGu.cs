@@ -70,7 +70,7 @@ public class MoGu : MonoBehaviour
             var go = _Items[i].gameObject;
             App.MgrTool.YieldMethod(0.9f, delegate()
             {
-                TweenAlpha.Begin(go.gameObject, 0.3f, 0f);
+                TweenAlpha.Begin(go, 0.3f, 0f);
             });
             // One reset timer per item, each resetting every item after 1.2 seconds. Open is
             // allowed again only after that.
