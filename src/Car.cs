@@ -601,7 +601,7 @@ public class Car : MonoBehaviour
         InitCarData();
         OnLandListener();
         InitDino();
-        // Started silent; AudioListener sets the volume every physics step.
+        // Started silent; UpdateEngineVolume sets the volume every physics step.
         m_EngineLoop = App.MgrAudio.Play("engine_loop_low", true, 0, 1);
     }
 
@@ -609,7 +609,7 @@ public class Car : MonoBehaviour
     void FixedUpdate()
     {
         Control();
-        AudioListener();
+        UpdateEngineVolume();
         if (FingerGestures.Touches.Count != 0)
         {
             // Any touch resets the idle timer used by the dino's sleep and doubt reactions.
@@ -621,7 +621,7 @@ public class Car : MonoBehaviour
         }
     }
 
-    void AudioListener()
+    void UpdateEngineVolume()
     {
         if (_DriveState == DriveState.Arrived)
         {

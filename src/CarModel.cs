@@ -320,14 +320,14 @@ public class CarModel : MonoBehaviour {
 	/// </summary>
 	public RecResult RecWheelDistance(Transform go)
 	{
-		float rr1 = Vector3.Distance(go.position, _LeftWheel.transform.position);
-		float rr2 = Vector3.Distance(go.position, _RightWheel.transform.position);
+		float leftDistance = Vector3.Distance(go.position, _LeftWheel.transform.position);
+		float rightDistance = Vector3.Distance(go.position, _RightWheel.transform.position);
 
-		if(rr1 < m_RecWheelDistance){
+		if(leftDistance < m_RecWheelDistance){
 			_LeftWheel._AppearState = Wheel.AppearState.Disappear;
 			return RecResult.Left;
 		}
-		else if(rr2 < m_RecWheelDistance){
+		else if(rightDistance < m_RecWheelDistance){
 			_RightWheel._AppearState = Wheel.AppearState.Disappear;
 			return RecResult.Right;
 		}
@@ -343,12 +343,12 @@ public class CarModel : MonoBehaviour {
 	/// Only top lights snap to a slot here; every other decoration type returns None.
 	/// </summary>
 	public RecResult RecDecorateDistance(Decorate decorate){
-		float rr2;
+		float distance;
 		switch(decorate._Type){
 		case Decorate.Type.Toplight:
-			rr2 = Vector3.Distance(decorate.transform.position, _TopLightPos.position);
+			distance = Vector3.Distance(decorate.transform.position, _TopLightPos.position);
 			
-			if(rr2 < m_RecTopLightDistance){
+			if(distance < m_RecTopLightDistance){
 				if(_TopLight){
 					_TopLight._AppearState = Decorate.AppearState.Disappear;
 				}

@@ -19,14 +19,14 @@ public class CiTie : MonoBehaviour
                     m_MgrScene._Car._DriveMode = Car.DriveMode.Agravic;
                     // The same suspension value is given to both wheel joints; only the frequency
                     // differs between entering and leaving.
-                    var jt = new JointSuspension2D
+                    var suspension = new JointSuspension2D
                     {
                         dampingRatio = 0.7f,
                         frequency = 15,
                         angle = 90,
                     };
-                    m_MgrScene._Car._LeftWheelJoint.suspension = jt;
-                    m_MgrScene._Car._RightWheelJoint.suspension = jt;
+                    m_MgrScene._Car._LeftWheelJoint.suspension = suspension;
+                    m_MgrScene._Car._RightWheelJoint.suspension = suspension;
                 }
             };
         // Leaving the track area without the exit trigger also restores Default mode and 7 Hz
@@ -37,14 +37,14 @@ public class CiTie : MonoBehaviour
                 {
                     App.MgrAudio.Stop( "track_loop" );
                     m_MgrScene._Car._DriveMode = Car.DriveMode.Default;
-                    var jt = new JointSuspension2D
+                    var suspension = new JointSuspension2D
                     {
                         dampingRatio = 0.7f,
                         frequency = 7,
                         angle = 90,
                     };
-                    m_MgrScene._Car._LeftWheelJoint.suspension = jt;
-                    m_MgrScene._Car._RightWheelJoint.suspension = jt;
+                    m_MgrScene._Car._LeftWheelJoint.suspension = suspension;
+                    m_MgrScene._Car._RightWheelJoint.suspension = suspension;
                 }
             };
         // The exit trigger also calls AutoFinger, which leaving the track area alone does not.
@@ -55,14 +55,14 @@ public class CiTie : MonoBehaviour
                     App.MgrAudio.Stop( "track_loop" );
                     m_MgrScene._Car._DriveMode = Car.DriveMode.Default;
                     m_MgrScene._Car.AutoFinger();
-                    var jt = new JointSuspension2D
+                    var suspension = new JointSuspension2D
                     {
                         dampingRatio = 0.7f,
                         frequency = 7,
                         angle = 90,
                     };
-                    m_MgrScene._Car._LeftWheelJoint.suspension = jt;
-                    m_MgrScene._Car._RightWheelJoint.suspension = jt;
+                    m_MgrScene._Car._LeftWheelJoint.suspension = suspension;
+                    m_MgrScene._Car._RightWheelJoint.suspension = suspension;
                 }
             };
 	}

@@ -22,14 +22,14 @@ public class CiTie1 : MonoBehaviour
                     App.MgrAudio.Play( "track_loop", true );
                     m_MgrScene._Car._DriveMode = Car.DriveMode.Agravic;
 
-                    var jt = new JointSuspension2D
+                    var suspension = new JointSuspension2D
                     {
                         dampingRatio = 0.7f,
                         frequency = 15,
                         angle = 90,
                     };
-                    m_MgrScene._Car._LeftWheelJoint.suspension = jt;
-                    m_MgrScene._Car._RightWheelJoint.suspension = jt;
+                    m_MgrScene._Car._LeftWheelJoint.suspension = suspension;
+                    m_MgrScene._Car._RightWheelJoint.suspension = suspension;
                 }
             };
         // The two exit handlers are the same; either trigger returns the car to Default mode with
@@ -41,14 +41,14 @@ public class CiTie1 : MonoBehaviour
                     App.MgrAudio.Stop( "track_loop" );
                     m_MgrScene._Car._DriveMode = Car.DriveMode.Default;
                     m_MgrScene._Car.AutoFinger();
-                    var jt = new JointSuspension2D
+                    var suspension = new JointSuspension2D
                     {
                         dampingRatio = 0.7f,
                         frequency = 7,
                         angle = 90,
                     };
-                    m_MgrScene._Car._LeftWheelJoint.suspension = jt;
-                    m_MgrScene._Car._RightWheelJoint.suspension = jt;
+                    m_MgrScene._Car._LeftWheelJoint.suspension = suspension;
+                    m_MgrScene._Car._RightWheelJoint.suspension = suspension;
                 }
             };
         Collider2DEvent.Get( _ExitTri2 ).Event_TriggerEnter2D += ( GameObject go, Collider2D other ) =>
@@ -58,14 +58,14 @@ public class CiTie1 : MonoBehaviour
                     App.MgrAudio.Stop( "track_loop" );
                     m_MgrScene._Car._DriveMode = Car.DriveMode.Default;
                     m_MgrScene._Car.AutoFinger();
-                    var jt = new JointSuspension2D
+                    var suspension = new JointSuspension2D
                     {
                         dampingRatio = 0.7f,
                         frequency = 7,
                         angle = 90,
                     };
-                    m_MgrScene._Car._LeftWheelJoint.suspension = jt;
-                    m_MgrScene._Car._RightWheelJoint.suspension = jt;
+                    m_MgrScene._Car._LeftWheelJoint.suspension = suspension;
+                    m_MgrScene._Car._RightWheelJoint.suspension = suspension;
                 }
             };
 	}

@@ -63,8 +63,8 @@ public class Decorate : DragObject {
                 // Adds a kinematic body only if one is missing; Start removes the body, so the
                 // first drag adds one.
                 if (!rigidbody2D) {
-                    var rollover = gameObject.AddComponent<Rigidbody2D>();
-                    rollover.isKinematic = true;
+                    var body = gameObject.AddComponent<Rigidbody2D>();
+                    body.isKinematic = true;
                 }
                 // m_State still holds the previous state here. Leaving PreDrag means the piece has
                 // just left the tray, so a replacement is created; otherwise a bound piece is
@@ -233,22 +233,22 @@ public class Decorate : DragObject {
         rays[6] = Physics2D.Raycast(_RecPos.transform.position, new Vector2(1,-1), m_MaxRayLength,_LayerMask);
         rays[7] = Physics2D.Raycast(_RecPos.transform.position, new Vector2(-1,-1), m_MaxRayLength,_LayerMask);
         // If no ray hits, the point stays at the origin and the piece is moved relative to it.
-        var rayHiitPoint = Vector3.zero;
+        var rayHitPoint = Vector3.zero;
         var minLength = m_MaxRayLength;
         foreach (var ray in rays) {
             if (ray) {
                 if (ray.distance < minLength) {
                     minLength = ray.distance;
-                    rayHiitPoint = ray.point;
+                    rayHitPoint = ray.point;
                 }
             }
         }
-        var direction = rayHiitPoint - _RecPos.transform.position;
+        var direction = rayHitPoint - _RecPos.transform.position;
         // Pushes 0.1 units past the hit point so _RecPos ends up just inside the body; the same
         // offset is then applied to the whole piece.
         direction += direction.normalized*0.1f;
-        rayHiitPoint = direction+ m_Transform.position;
-        iTween.MoveTo(gameObject,rayHiitPoint,0.3f);
+        rayHitPoint = direction+ m_Transform.position;
+        iTween.MoveTo(gameObject,rayHitPoint,0.3f);
 		
         TweenScale.Begin(gameObject,0.3f,Vector3.one*0.9f);
         // Binding runs after the 0.3 s move, the same length as the tween.

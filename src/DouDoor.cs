@@ -74,10 +74,10 @@ public class DouDoor : MonoBehaviour
         // door can open again.
         App.MgrTool.YieldMethod(6.0f, delegate()
         {
-            JointAngleLimits2D rightLimits1 = new JointAngleLimits2D();
-            rightLimits1.min = 0.0f;
-            _LeftJoint.limits = rightLimits1;
-            _RightJoint.limits = rightLimits1;
+            JointAngleLimits2D closedLimits = new JointAngleLimits2D();
+            closedLimits.min = 0.0f;
+            _LeftJoint.limits = closedLimits;
+            _RightJoint.limits = closedLimits;
             m_OpenFlag = false;
         });
     }

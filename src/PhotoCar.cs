@@ -166,9 +166,9 @@ public class PhotoCar : MonoBehaviour {
 			rocket.transform.localScale = Vector3.one;
 			
 			rocket.GetComponent<SpriteRenderer>().sortingOrder = d._Ord;
-			GameObject images = rocket.transform.GetChild(0).gameObject;
+			GameObject fire = rocket.transform.GetChild(0).gameObject;
 			// The rocket's first child draws one order below the rocket, so it sits behind it.
-			images.GetComponent<SpriteRenderer>().sortingOrder = d._Ord - 1;
+			fire.GetComponent<SpriteRenderer>().sortingOrder = d._Ord - 1;
 		}
 		
 		foreach(DecorateData d in m_CarData._Smokes){

@@ -141,13 +141,13 @@ public class Ship : MonoBehaviour {
 		}
 		
 		// Depth from camera to ship, so the touch maps onto the ship's plane.
-		float rr = Mathf.Abs( m_Transform.position.z - Camera.main.transform.position.z);
-		Vector3 v3 = Camera.main.ScreenToWorldPoint(new Vector3(fingerEvent.Position.x,fingerEvent.Position.y,rr));
+		float distance = Mathf.Abs( m_Transform.position.z - Camera.main.transform.position.z);
+		Vector3 pos = Camera.main.ScreenToWorldPoint(new Vector3(fingerEvent.Position.x,fingerEvent.Position.y,distance));
 		
-		if(m_Transform.position.x > v3.x){
+		if(m_Transform.position.x > pos.x){
 			_DriveState = DriveState.Left;
 		}
-		if(m_Transform.position.x < v3.x){
+		if(m_Transform.position.x < pos.x){
 			_DriveState = DriveState.Right;
 		}
 	}

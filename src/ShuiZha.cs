@@ -62,11 +62,11 @@ public class ShuiZha : MonoBehaviour
             case WaterState.MoveUp:
                 // Trigger colliders under the water are turned off during the rise so the car's
                 // contact cannot start the sequence again.
-                foreach( var tri2 in m_WaterTris )
+                foreach( var tri in m_WaterTris )
                 {
-                    if( tri2.isTrigger )
+                    if( tri.isTrigger )
                     {
-                        tri2.enabled = false;
+                        tri.enabled = false;
                     }
                 }
 
@@ -83,11 +83,11 @@ public class ShuiZha : MonoBehaviour
                         // just reached.
                         _WaterState = WaterState.Up;
 
-                        foreach( var tri2 in m_WaterTris )
+                        foreach( var tri in m_WaterTris )
                         {
-                            if( tri2.isTrigger )
+                            if( tri.isTrigger )
                             {
-                                tri2.enabled = true;
+                                tri.enabled = true;
                             }
                         }
 
