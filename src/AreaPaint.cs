@@ -326,23 +326,23 @@ public class AreaPaint : MonoBehaviour
 		
 		int pixelOffset = (m_PaintTexWidth * start_y + start_x) * 4;
 		
-		int x, minx, maxx;
+		int row, minx, maxx;
 		int pixelPos = 0;
 		
 		for(int y = 0; y < m_BrushHeight; y++)
 		{
-			x = (start_y + y);
-			// Here x holds a texture row index. Rows above or below the texture are skipped, but
-			// pixelOffset must still advance to the next row so later rows stay aligned.
-			if(x < 0 || x > m_PaintTexHeight - 1) {
+			row = (start_y + y);
+			// Rows above or below the texture are skipped, but pixelOffset must still advance to the
+			// next row so later rows stay aligned.
+			if(row < 0 || row > m_PaintTexHeight - 1) {
 				pixelOffset = (m_PaintTexWidth * (start_y + y + 1) + start_x) * 4;
 				continue;
 			}
 			
 			// minx and maxx bound the byte range of this texture row. Brush pixels that fall off
 			// the left or right edge are dropped instead of wrapping onto the neighbouring row.
-			minx = x * m_PaintTexWidth * 4;
-			maxx = (x + 1) * m_PaintTexWidth * 4;
+			minx = row * m_PaintTexWidth * 4;
+			maxx = (row + 1) * m_PaintTexWidth * 4;
 			
 			for(int b_x = 0; b_x < m_BrushWidth; b_x++) // X
 			{
@@ -379,19 +379,19 @@ public class AreaPaint : MonoBehaviour
 		
 		int pixelOffset = (m_PaintTexWidth * start_y + start_x) * 4;
 		
-		int x, minx, maxx;
+		int row, minx, maxx;
 		int pixelPos = 0;
 		
 		for(int y = 0; y < m_BrushHeight; y++)
 		{
-			x = (start_y + y);
-			if(x < 0 || x > m_PaintTexHeight - 1) {
+			row = (start_y + y);
+			if(row < 0 || row > m_PaintTexHeight - 1) {
 				pixelOffset = (m_PaintTexWidth * (start_y + y + 1) + start_x) * 4;
 				continue;
 			}
 			
-			minx = x * m_PaintTexWidth * 4;
-			maxx = (x + 1) * m_PaintTexWidth * 4;
+			minx = row * m_PaintTexWidth * 4;
+			maxx = (row + 1) * m_PaintTexWidth * 4;
 			
 			for(int b_x = 0; b_x < m_BrushWidth; b_x++) // X
 			{
@@ -427,7 +427,7 @@ public class AreaPaint : MonoBehaviour
 		
 		int pixelOffset = (m_PaintTexWidth * start_y + start_x) * 4;
 		
-		int x, minx, maxx;
+		int row, minx, maxx;
 		int pixelPos = 0;
 		
 		float col;
@@ -442,14 +442,14 @@ public class AreaPaint : MonoBehaviour
 		
 		for(int b_y = 0; b_y < m_BrushHeight; b_y++)
 		{
-			x = (start_y + b_y);
-			if(x < 0 || x > m_PaintTexHeight - 1) {
+			row = (start_y + b_y);
+			if(row < 0 || row > m_PaintTexHeight - 1) {
 				pixelOffset = (m_PaintTexWidth * (start_y + b_y + 1) + start_x) * 4;
 				continue;
 			}
 			
-			minx = x * m_PaintTexWidth * 4;
-			maxx = (x + 1) * m_PaintTexWidth * 4;
+			minx = row * m_PaintTexWidth * 4;
+			maxx = (row + 1) * m_PaintTexWidth * 4;
 			
 			for(int b_x = 0; b_x < m_BrushWidth; b_x++) // X
 			{
@@ -758,14 +758,14 @@ public class AreaPaint : MonoBehaviour
 		}
 		// Default Particle
 		else {
-			GameObject gameObject = null;
+			GameObject prefab = null;
 			switch(_DrawMode) {
-			case DrawMode.Pencil: gameObject = Resources.Load("Area Paint/PencilParticle") as GameObject; break;
-			case DrawMode.Brush: gameObject = Resources.Load("Area Paint/BrushParticle") as GameObject; break;
-			case DrawMode.Spray: gameObject = Resources.Load("Area Paint/SprayParticle") as GameObject; break;
-			case DrawMode.Scatter: gameObject = Resources.Load("Area Paint/ScatterParticle") as GameObject; break;
+			case DrawMode.Pencil: prefab = Resources.Load("Area Paint/PencilParticle") as GameObject; break;
+			case DrawMode.Brush: prefab = Resources.Load("Area Paint/BrushParticle") as GameObject; break;
+			case DrawMode.Spray: prefab = Resources.Load("Area Paint/SprayParticle") as GameObject; break;
+			case DrawMode.Scatter: prefab = Resources.Load("Area Paint/ScatterParticle") as GameObject; break;
 			}
-			if(gameObject) SetParticle( gameObject );
+			if(prefab) SetParticle( prefab );
 		}
 	}
 	
