@@ -168,12 +168,12 @@ public class Grid : MonoBehaviour
 		Gizmos.color = Color.blue;
 		Vector2 pos = new Vector2(transform.position.x - (_CellNumX - 1) * _CellWidth * 0.5f , transform.position.y + (_CellNumY - 1) * _CellHeight * 0.5f);
 		Vector2[,] poses = new Vector2[_CellNumX, _CellNumY];
-		for (int row = 0; row < _CellNumX; row++)
+		for (int column = 0; column < _CellNumX; column++)
 		{
-			for (int column = 0; column < _CellNumY; column++)
+			for (int row = 0; row < _CellNumY; row++)
 			{
-				poses[row, column] = new Vector2(pos.x + row * _CellWidth, pos.y - column * _CellHeight);
-				Gizmos.DrawWireCube(poses[row, column], new Vector3(_CellWidth, _CellHeight, 0));
+				poses[column, row] = new Vector2(pos.x + column * _CellWidth, pos.y - row * _CellHeight);
+				Gizmos.DrawWireCube(poses[column, row], new Vector3(_CellWidth, _CellHeight, 0));
 			}
 		}
 	}
