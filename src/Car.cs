@@ -923,15 +923,15 @@ public class Car : MonoBehaviour
             return;
         }
         Physics2D.IgnoreCollision(collider, _BodyCollider.collider2D, ignore);
-        var lwcs = _LeftWheel.GetComponents<Collider2D>();
-        for (int i = 0; i < lwcs.Length; ++i)
+        var leftColliders = _LeftWheel.GetComponents<Collider2D>();
+        for (int i = 0; i < leftColliders.Length; ++i)
         {
-            Physics2D.IgnoreCollision(collider, lwcs[i], ignore);
+            Physics2D.IgnoreCollision(collider, leftColliders[i], ignore);
         }
-        var rwcs = _RightWheel.GetComponents<Collider2D>();
-        for (int i = 0; i < rwcs.Length; ++i)
+        var rightColliders = _RightWheel.GetComponents<Collider2D>();
+        for (int i = 0; i < rightColliders.Length; ++i)
         {
-            Physics2D.IgnoreCollision(collider, rwcs[i], ignore);
+            Physics2D.IgnoreCollision(collider, rightColliders[i], ignore);
         }
     }
 
